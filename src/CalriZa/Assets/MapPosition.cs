@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class MapPosition : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
