@@ -16,6 +16,11 @@ public class PixelMapVisual : MonoBehaviour
 
     public float WorldBlockSize => worldBlockSize;
 
+    private void Awake()
+    {
+        CalculateWorldSize();
+    }
+
     private void Start()
     {
         pixelMap = GetComponent<PixelMap>();

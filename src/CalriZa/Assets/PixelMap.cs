@@ -77,6 +77,8 @@ public class PixelMap : MonoBehaviour
                 if (x > 1 && y > 1 && x < pixels.Length - 3 && y < pixels[x].Length - 3)
                 {
                     var color = colors[x + (pixels[x].Length - 1 - y) * pixels.Length];
+                    if (color == playerStartColor)
+                        FindObjectOfType<PlayerController>().SetToPosition(new Vector2Int(x, y));
 
                     foreach (var material in allMaterials)
                     {

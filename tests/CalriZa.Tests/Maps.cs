@@ -1,0 +1,42 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The scene, the materials and Unity's static state are one per process, as in Unity.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Loads examples/Play's scene on a map drawn in text, and reads the world back as text.
+public static class Maps
+{
+    private const string Letters = ".bscw@";
+
+    // rows: the world inside its bedrock border (two blocks left and top, three right and bottom), top row
+    // first: '.' air, 'b' bedrock, 's' sand, 'c' concrete, 'w' water, '@' the player's start. The view is
+    // as large as the rows, so the first row is y = 2 and the first column x = 2.
+    public static Scene Load(params string[] rows)
+    {
+        int width = rows[0].Length + 5, height = rows.Length + 5;
+        var loadMap = new Texture2D(width, height);
+        var scene = Scene.Load(loadMap, rows[0].Length, rows.Length);
+        var colors = new[] { new Color(1, 1, 1), scene.bedrock.loadColor, scene.sand.loadColor, scene.concrete.loadColor, scene.water.loadColor, scene.map.playerStartColor };
+        var pixels = new Color[width * height];
+        for (int y = 0; y < rows.Length; y++)
+            for (int x = 0; x < rows[y].Length; x++)
+                pixels[x + 2 + (height - 3 - y) * width] = colors[Letters.IndexOf(rows[y][x])];
+        loadMap.SetPixels(pixels);
+        return scene;
+    }
+
+    public static void Run(int frames)
+    {
+        for (int i = 0; i < frames; i++)
+            PlayerLoop.RunFrame();
+    }
+
+    // Row y of the world inside its border, a material's first letter a block (upper case for a door).
+    public static string Row(Scene scene, int y)
+    {
+        var pixels = scene.map.Pixels;
+        return new string(Enumerable.Range(2, pixels.Length - 5).Select(x => pixels[x][y] == null ? '.' : pixels[x][y].isDoor ? char.ToUpper(pixels[x][y].pixelMaterial.name[0]) : pixels[x][y].pixelMaterial.name[0]).ToArray());
+    }
+}
