@@ -43,7 +43,7 @@ public class Scene
         scene.sand.floatable = true;
         scene.sand.friction = 0.5f;
         scene.sand.transformInto = scene.concrete;
-        scene.sand.minForceToTransform = 4;
+        scene.sand.minForceToTransform = 6;
         scene.sand.ticksToTransform = 100;
         scene.water = Material("water", new Color(0, 0, 1));
         scene.water.floatable = true;

@@ -12,12 +12,18 @@ public static class Maps
 
     // rows: the world inside its bedrock border (two blocks left and top, three right and bottom), top row
     // first: '.' air, 'b' bedrock, 's' sand, 'c' concrete, 'w' water, '@' the player's start. The view is
-    // as large as the rows, so the first row is y = 2 and the first column x = 2.
+    // as large as the rows unless given, its corner on the first row (y = 2) and column (x = 2).
     public static Scene Load(params string[] rows)
+    {
+        return Load(rows, rows[0].Length, rows.Length);
+    }
+
+    public static Scene Load(string[] rows, int viewWidth, int viewHeight)
     {
         int width = rows[0].Length + 5, height = rows.Length + 5;
         var loadMap = new Texture2D(width, height);
-        var scene = Scene.Load(loadMap, rows[0].Length, rows.Length);
+        var scene = Scene.Load(loadMap, viewWidth, viewHeight);
+        scene.visual.viewX = scene.visual.viewY = 2;
         var colors = new[] { new Color(1, 1, 1), scene.bedrock.loadColor, scene.sand.loadColor, scene.concrete.loadColor, scene.water.loadColor, scene.map.playerStartColor };
         var pixels = new Color[width * height];
         for (int y = 0; y < rows.Length; y++)
@@ -31,6 +37,13 @@ public static class Maps
     {
         for (int i = 0; i < frames; i++)
             PlayerLoop.RunFrame();
+    }
+
+    // The byte that the view's texture holds for block x, y of the world.
+    public static byte Shade(Scene scene, Texture2D texture, int x, int y)
+    {
+        var visual = scene.visual;
+        return texture.GetRawTextureData()[(visual.viewY + visual.viewHeight - 1 - y) * visual.viewWidth + x - visual.viewX];
     }
 
     // Row y of the world inside its border, a material's first letter a block (upper case for a door).

@@ -120,7 +120,7 @@ public class PixelMapVisual : MonoBehaviour
                         pixelsPlacedBytes[index] |= 255;
                         debugBytes[index] = pixel.DebugValue();
 
-                        if (pixel.pixelMaterial.renderSurroundedAirAsThis && x < pixelMap.worldWidth - 3 && pixelMap.Pixels[x + 1][y] == null && pixelMap.Pixels[x + 2][y] != null && pixelMap.Pixels[x + 2][y].pixelMaterial == pixel.pixelMaterial)
+                        if (pixel.pixelMaterial.renderSurroundedAirAsThis && x < viewX + viewWidth - 1 && x < pixelMap.worldWidth - 3 && pixelMap.Pixels[x + 1][y] == null && pixelMap.Pixels[x + 2][y] != null && pixelMap.Pixels[x + 2][y].pixelMaterial == pixel.pixelMaterial)
                         {
                             bytes[index + 1] = bytes[index];
                             pixelsPlacedBytes[index + 1] |= 255;
