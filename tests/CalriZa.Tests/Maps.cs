@@ -39,6 +39,21 @@ public static class Maps
             PlayerLoop.RunFrame();
     }
 
+    // Holds the named keys and buttons for a number of frames.
+    public static void Hold(int frames, params string[] names)
+    {
+        Input.held.Clear();
+        Input.held.UnionWith(names);
+        Run(frames);
+        Input.held.Clear();
+    }
+
+    // Puts the mouse over block x, y of the world, as the camera at rest sees it.
+    public static void Mouse(Scene scene, int x, int y)
+    {
+        Input.mousePosition = new Vector3((x - scene.visual.viewX) * Scene.PixelsPerBlock + 10, Screen.height - (y - scene.visual.viewY) * Scene.PixelsPerBlock - 10, 0);
+    }
+
     // The byte that the view's texture holds for block x, y of the world.
     public static byte Shade(Scene scene, Texture2D texture, int x, int y)
     {

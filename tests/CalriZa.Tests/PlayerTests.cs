@@ -5,14 +5,6 @@ public class PlayerTests
 {
     private static Vector2Int Block(Scene scene) => scene.player.GetBlockFromPosition();
 
-    private static void Hold(int frames, params string[] names)
-    {
-        Input.held.Clear();
-        Input.held.UnionWith(names);
-        Maps.Run(frames);
-        Input.held.Clear();
-    }
-
     [Fact]
     public void ThePlayerFallsLandsGroundedAndSlowsDownOnTheGround()
     {
@@ -34,9 +26,9 @@ public class PlayerTests
     {
         var scene = Maps.Load("......c", "......c", ".@....c", "......c");
 
-        Hold(80, "Right");
+        Maps.Hold(80, "Right");
         Assert.Equal(new Vector2Int(6, 4), Block(scene));
-        Hold(20, "Right");
+        Maps.Hold(20, "Right");
         Assert.Equal(new Vector2Int(6, 4), Block(scene));
     }
 
@@ -48,7 +40,7 @@ public class PlayerTests
         scene.map.Pixels[5][4] = new Pixel(scene.concrete, null, true);
         scene.map.Pixels[5][5] = new Pixel(scene.concrete, null, true);
 
-        Hold(120, "Right");
+        Maps.Hold(120, "Right");
 
         Assert.Equal(new Vector2Int(10, 4), Block(scene));
     }
@@ -60,11 +52,11 @@ public class PlayerTests
         Maps.Run(30);
         var start = Block(scene);
 
-        Hold(20, "Right");
+        Maps.Hold(20, "Right");
         Assert.True(Block(scene).x > start.x);
-        Hold(40, "Left");
+        Maps.Hold(40, "Left");
         Assert.True(Block(scene).x < start.x);
-        Hold(10, "Jump");
+        Maps.Hold(10, "Jump");
         Assert.True(Block(scene).y < start.y);
         Assert.False(scene.body.Grounded);
     }
@@ -77,7 +69,7 @@ public class PlayerTests
         var lastY = Block(scene).y;
         for (int i = 0; !scene.body.Grounded; i++)
         {
-            Hold(1, i % 2 == 0 ? "Jump" : "None");
+            Maps.Hold(1, i % 2 == 0 ? "Jump" : "None");
             Assert.True(Block(scene).y >= lastY);
             lastY = Block(scene).y;
         }
@@ -91,10 +83,10 @@ public class PlayerTests
     private static int Peak(Scene scene, bool holdJump)
     {
         var top = Block(scene).y;
-        Hold(1, "Jump");
+        Maps.Hold(1, "Jump");
         for (int i = 0; i < 60; i++)
         {
-            Hold(1, holdJump ? "Jump" : "None");
+            Maps.Hold(1, holdJump ? "Jump" : "None");
             top = Mathf.Min(top, Block(scene).y);
         }
         return top;
@@ -108,7 +100,7 @@ public class PlayerTests
 
         for (int i = 0; i < 20; i++)
         {
-            Hold(1, "Right");
+            Maps.Hold(1, "Right");
             Assert.InRange(scene.body.velocity.x, 0, 3);
         }
         Assert.Equal(3, scene.body.velocity.x);

@@ -124,9 +124,9 @@ public class MouseInteraction : MonoBehaviour
 
         for (int x = Mathf.Max(point.x - searchRangeRadius, 0); x < Mathf.Min(point.x + searchRangeRadius, map.worldWidth - 1); x++)
         {
-            for (int y = 0; y < Mathf.Min(point.y + searchRangeRadius, map.worldHeight - 1); y++)
+            for (int y = Mathf.Max(point.y - searchRangeRadius, 0); y < Mathf.Min(point.y + searchRangeRadius, map.worldHeight - 1); y++)
             {
-                if (Vector2.Dot(direction, new Vector2(x, y) - point) < 0)
+                if (Vector2.Dot(direction, new Vector2(x - point.x, point.y - y)) < 0)
                 {
                     var pixel = map.Pixels[x][y];
 
