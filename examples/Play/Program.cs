@@ -43,15 +43,18 @@ public static class Program
         }
     }
 
-    // The frame, the player's block, whether it is grounded, the view's corner and the camera, then the
-    // view as drawn into the materials' textures.
+    // The frame, the player's block, whether it is grounded, the view's corner, the camera and, with the
+    // succer, the grabbling line's position and angle; then the view as drawn into the materials' textures.
     private static string Describe(Scene scene, int frame)
     {
         var visual = scene.visual;
         var player = scene.player.GetBlockFromPosition();
         var cursor = scene.point.activeSelf ? scene.pointBlock.Point : scene.succer.activeSelf ? scene.succerBlock.Point : new Vector2Int(-1, -1);
         var camera = Camera.main.transform.position;
-        var text = new StringBuilder($"frame {frame} player {player} grounded {scene.body.Grounded} view {visual.viewX},{visual.viewY} camera {camera.x:0.00},{camera.y:0.00}\n");
+        var line = scene.line.transform;
+        var angle = 2 * Mathf.Atan2(line.rotation.z, line.rotation.w) * Mathf.Rad2Deg;
+        var text = new StringBuilder($"frame {frame} player {player} grounded {scene.body.Grounded} view {visual.viewX},{visual.viewY} camera {camera.x:0.00},{camera.y:0.00}");
+        text.Append(scene.succer.activeSelf ? $" line {line.position.x:0.00},{line.position.y:0.00} {angle:0}\n" : "\n");
         for (int row = 0; row < visual.viewHeight; row++)
         {
             for (int column = 0; column < visual.viewWidth; column++)
