@@ -43,8 +43,8 @@ public static class Program
         }
     }
 
-    // The frame, the player's block, whether it is grounded, the view's corner, the camera and, with the
-    // succer, the grabbling line's position and angle; then the view as drawn into the materials' textures.
+    // The frame, the player's block, whether it is grounded, the view's corner, the camera and the grabbling
+    // line's position and angle; then the view as drawn into the materials' textures.
     private static string Describe(Scene scene, int frame)
     {
         var visual = scene.visual;
@@ -53,8 +53,7 @@ public static class Program
         var camera = Camera.main.transform.position;
         var line = scene.line.transform;
         var angle = 2 * Mathf.Atan2(line.rotation.z, line.rotation.w) * Mathf.Rad2Deg;
-        var text = new StringBuilder($"frame {frame} player {player} grounded {scene.body.Grounded} view {visual.viewX},{visual.viewY} camera {camera.x:0.00},{camera.y:0.00}");
-        text.Append(scene.succer.activeSelf ? $" line {line.position.x:0.00},{line.position.y:0.00} {angle:0}\n" : "\n");
+        var text = new StringBuilder($"frame {frame} player {player} grounded {scene.body.Grounded} view {visual.viewX},{visual.viewY} camera {camera.x:0.00},{camera.y:0.00} line {line.position.x:0.00},{line.position.y:0.00} {angle:0}\n");
         for (int row = 0; row < visual.viewHeight; row++)
         {
             for (int column = 0; column < visual.viewWidth; column++)

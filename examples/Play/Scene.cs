@@ -93,7 +93,7 @@ public class Scene
         Set(mapObjectsObject.AddComponent<PixelMapFollow>(), "follow", player.transform);
         scene.point = Cursor("Point", mapObjectsObject, player, out scene.pointBlock);
         scene.succer = Cursor("Succer", mapObjectsObject, player, out scene.succerBlock);
-        scene.line = Child("GrabblingLine", scene.succer).AddComponent<GrabblingLine>();
+        scene.line = Child("GrabblingLine", mapObjectsObject).AddComponent<GrabblingLine>();
         scene.line.start = player.transform;
         scene.line.end = scene.succer.transform;
         scene.line.position = 0.5f;
