@@ -127,19 +127,19 @@ public class PixelMap : MonoBehaviour
             {
                 if (pixels[x][y] != null)
                 {
-                    var down = pixels[x][y - 1];
-                    var up = pixels[x][y + 1];
+                    var top = pixels[x][y - 1];
+                    var bottom = pixels[x][y + 1];
 
                     var left = pixels[x - 1][y];
-                    var leftUp = pixels[x - 1][y + 1];
-                    var leftDown = pixels[x - 1][y - 1];
+                    var bottomLeft = pixels[x - 1][y + 1];
+                    var topLeft = pixels[x - 1][y - 1];
 
                     var right = pixels[x + 1][y];
-                    var rightUp = pixels[x + 1][y + 1];
-                    var rightDown = pixels[x + 1][y - 1];
+                    var bottomRight = pixels[x + 1][y + 1];
+                    var topRight = pixels[x + 1][y - 1];
 
-                    pixels[x][y].GrantSupport(left, leftDown, down, rightDown, right);
-                    pixels[x][y].ApplyForce(left, leftUp, up, rightUp, right);
+                    pixels[x][y].GrantSupport(left, topLeft, top, topRight, right);
+                    pixels[x][y].ApplyForce(left, bottomLeft, bottom, bottomRight, right);
                 }
             }
         }
@@ -165,50 +165,50 @@ public class PixelMap : MonoBehaviour
 
     private void CheckFall(int x, int y)
     {
-        var u = pixels[x][y + 1];
-        var lu = pixels[x - 1][y + 1];
-        var ru = pixels[x + 1][y + 1];
+        var bottom = pixels[x][y + 1];
+        var bottomLeft = pixels[x - 1][y + 1];
+        var bottomRight = pixels[x + 1][y + 1];
 
-        var l = pixels[x - 1][y];
-        var r = pixels[x + 1][y];
+        var left = pixels[x - 1][y];
+        var right = pixels[x + 1][y];
 
-        if (pixels[x][y].WantToFall(u, lu, ru, l, r,
-            out bool fallUp, out bool fallDiagL, out bool fallDiagR, out bool fallRight, out bool fallLeft))
+        if (pixels[x][y].WantToFall(bottom, bottomLeft, bottomRight, left, right,
+            out bool fallDown, out bool fallDiagL, out bool fallDiagR, out bool fallRight, out bool fallLeft))
         {
-            if (fallUp)
+            if (fallDown)
             {
-                var l3 = pixels[x][y + 1];
+                var other = pixels[x][y + 1];
                 pixels[x][y + 1] = pixels[x][y];
-                pixels[x][y] = l3;
+                pixels[x][y] = other;
             }
             else if (fallDiagR)
             {
                 if (!fallDiagL || UnityEngine.Random.value > 0.5f)
                 {
-                    var l3 = pixels[x + 1][y + 1];
+                    var other = pixels[x + 1][y + 1];
                     pixels[x + 1][y + 1] = pixels[x][y];
-                    pixels[x][y] = l3;
+                    pixels[x][y] = other;
                 }
                 else
                 {
-                    var l3 = pixels[x - 1][y + 1];
+                    var other = pixels[x - 1][y + 1];
                     pixels[x - 1][y + 1] = pixels[x][y];
-                    pixels[x][y] = l3;
+                    pixels[x][y] = other;
                 }
             }
             else if (fallDiagL)
             {
-                var l3 = pixels[x - 1][y + 1];
+                var other = pixels[x - 1][y + 1];
                 pixels[x - 1][y + 1] = pixels[x][y];
-                pixels[x][y] = l3;
+                pixels[x][y] = other;
             }
             else if (fallLeft)
             {
                 if (pixels[x][y].lastWillFlowLeft <= 0)
                 {
-                    var l3 = pixels[x - 1][y];
+                    var other = pixels[x - 1][y];
                     pixels[x - 1][y] = pixels[x][y];
-                    pixels[x][y] = l3;
+                    pixels[x][y] = other;
                 }
                 else
                 {
@@ -219,9 +219,9 @@ public class PixelMap : MonoBehaviour
             {
                 if (pixels[x][y].lastWillFlowRight <= 0)
                 {
-                    var l3 = pixels[x + 1][y];
+                    var other = pixels[x + 1][y];
                     pixels[x + 1][y] = pixels[x][y];
-                    pixels[x][y] = l3;
+                    pixels[x][y] = other;
                 }
                 else
                 {
