@@ -97,15 +97,11 @@ public class Pixel
         // Bottom corners
         if (bottomLeft != null)
         {
-            float fff = PixelMaterial.relativeDiagonalForce[pixelMaterial.id][bottomLeft.pixelMaterial.id]
-                                                * PixelMaterial.relativeFriction[pixelMaterial.id][bottomLeft.pixelMaterial.id];
-            leftForce = force * (fff);
+            leftForce = force * (PixelMaterial.relativeDiagonalForce[pixelMaterial.id][bottomLeft.pixelMaterial.id] * PixelMaterial.relativeFriction[pixelMaterial.id][bottomLeft.pixelMaterial.id]);
         }
         if (bottomRight != null)
         {
-            float fff = PixelMaterial.relativeDiagonalForce[pixelMaterial.id][bottomRight.pixelMaterial.id]
-                                                * PixelMaterial.relativeFriction[pixelMaterial.id][bottomRight.pixelMaterial.id];
-            rightForce = force * (fff);
+            rightForce = force * (PixelMaterial.relativeDiagonalForce[pixelMaterial.id][bottomRight.pixelMaterial.id] * PixelMaterial.relativeFriction[pixelMaterial.id][bottomRight.pixelMaterial.id]);
         }
 
         // Bottom
