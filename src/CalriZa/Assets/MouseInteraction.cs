@@ -43,7 +43,7 @@ public class MouseInteraction : MonoBehaviour
         currentActiveToolbarSlot = toolbarSlot;
         if (toolbarSlot.inputUsed != currentActiveInput)
         {
-            currentActiveInput?.gameObject.SetActive(false);
+            currentActiveInput?.SetActive(false);
             toolbarSlot.inputUsed.SetActive(true);
             currentActiveInput = toolbarSlot.inputUsed;
         }
@@ -61,7 +61,7 @@ public class MouseInteraction : MonoBehaviour
 
         if (Input.GetMouseButton(0) || Input.GetMouseButton(1))
         {
-            var ctrl = Input.GetKey(KeyCode.LeftShift);
+            var shift = Input.GetKey(KeyCode.LeftShift);
 
             var pos = Input.mousePosition;
             if (pos.x < 0 || pos.x > Screen.width || pos.y < 0 || pos.y > Screen.height)
@@ -77,7 +77,7 @@ public class MouseInteraction : MonoBehaviour
 
                 if (Input.GetMouseButton(0) && leftClick != null)
                 {
-                    if (leftClick.doorAlternative && ctrl)
+                    if (leftClick.doorAlternative && shift)
                     {
                         pixelToSpawn = new Pixel(leftClick, selectedPixel, true);
                     }
@@ -118,7 +118,7 @@ public class MouseInteraction : MonoBehaviour
     {
         int searchRangeRadius = 5;
 
-        float minSupportdMultipliedFriction = float.MaxValue;
+        float minSupportMultipliedFriction = float.MaxValue;
         int minX = -1;
         int minY = -1;
 
@@ -135,16 +135,16 @@ public class MouseInteraction : MonoBehaviour
 
                     var val = pixel.lastSupport * pixel.pixelMaterial.friction;
 
-                    if (val < minSupportdMultipliedFriction)
+                    if (val < minSupportMultipliedFriction)
                     {
-                        minSupportdMultipliedFriction = val;
+                        minSupportMultipliedFriction = val;
                         minX = x;
                         minY = y;
                     }
                 }
             }
         }
-        if (minSupportdMultipliedFriction != float.MaxValue)
+        if (minSupportMultipliedFriction != float.MaxValue)
         {
             map.Pixels[minX][minY] = null;
         }
