@@ -35,7 +35,7 @@ public class CustomRigidbody : MonoBehaviour
         if (grounded && !horizontalInput)
             velocity.x *= 1 - horizontalFriction * Time.deltaTime;
 
-        var movement = new Vector2(velocity.x, velocity.y) * Time.deltaTime;
+        var movement = velocity * Time.deltaTime;
         movement = CheckCollision(movement);
 
         transform.position += new Vector3(movement.x, movement.y, 0);
